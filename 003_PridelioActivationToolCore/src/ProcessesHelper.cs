@@ -385,18 +385,19 @@ namespace Pridelio.ActivationTool.Core
                     /* try rollbacking actions after licenseHelper and serviceHelper */
                     try
                     {
-                        // The rollback restores the record and then the file. If both succeed, the
-                        // bare rethrow leaves the block and reports the original error unchanged.
+                        // The rollback restores the record and then the file. Only a failing
+                        // rollback joins its message to the original one.
                         this.installationHelper.AddOrUpdate(installation);
                         this.licenseHelper.SaveOrUpdateLicense(installation.Path, licenseBytes);
-
-                        throw;
                     }
                     catch (ErrorCodeException innerEx)
                     {
                         /* add error message from inner exception to the proper message out */
                         throw new ErrorCodeException(ex.ErrorCode, ex.ErrorSubCode, string.Format(CultureInfo.InvariantCulture, LocalizationStrings.Get(LocalizationStrings.ErrorMessageConjunctionKey), ex.Message, innerEx.Message));
                     }
+
+                    // When the rollback succeeds, the original error is reported unchanged.
+                    throw;
                 }
 
                 validationResult.Licenses = this.licenseHelper.GetValidXmlLicensePathesAndRemoveInvalidInstallations();
@@ -513,16 +514,16 @@ namespace Pridelio.ActivationTool.Core
                             // SWIDs. It restores state whether or not the service already
                             // cancelled them.
                             this.DoSaveAll(licenses, swIds);
-
-                            // When the rollback succeeds, the original error goes on to the outer
-                            // catch unchanged.
-                            throw;
                         }
                         catch (ErrorCodeException innerEx)
                         {
                             /* add error message from inner exception to the proper message out */
                             throw new ErrorCodeException(ex.ErrorCode, ex.ErrorSubCode, string.Format(CultureInfo.InvariantCulture, LocalizationStrings.Get(LocalizationStrings.ErrorMessageConjunctionKey), ex.Message, innerEx.Message));
                         }
+
+                        // When the rollback succeeds, the original error goes on to the outer
+                        // catch unchanged.
+                        throw;
                     }
                 }
 

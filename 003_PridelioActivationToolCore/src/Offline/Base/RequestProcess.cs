@@ -1,5 +1,6 @@
 using Pridelio.ActivationTool.Properties;
 using Pridelio.Shared;
+using Pridelio.ActivationTool.Views;
 using System;
 using System.Diagnostics;
 using System.IO;

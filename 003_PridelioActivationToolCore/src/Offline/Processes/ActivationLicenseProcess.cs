@@ -1,6 +1,7 @@
 using Pridelio.ActivationTool.Core.Offline.Base;
 using Pridelio.ActivationTool.Properties;
 using Pridelio.Shared;
+using Pridelio.ActivationTool.Views;
 using System;
 using System.IO;
 using System.Windows.Forms;

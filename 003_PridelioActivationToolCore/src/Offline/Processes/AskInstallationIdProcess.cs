@@ -1,4 +1,5 @@
 using Pridelio.ActivationTool.Core.Offline.Base;
+using Pridelio.ActivationTool.Views;
 using System;
 using System.Globalization;
 using System.Windows.Forms;
