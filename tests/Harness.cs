@@ -45,10 +45,21 @@ namespace Tests
 
         internal readonly NameValueCollection Settings = new NameValueCollection(ConfigurationManager.AppSettings);
 
-        internal Harness()
+        /// <summary>
+        /// Over a fresh storage folder, or over the settings' own one, emptied
+        /// </summary>
+        internal Harness(bool settingsStorage = false)
         {
             Server.Value.ToString();
-            this.Settings["StorageDirectory"] = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            if (settingsStorage && Directory.Exists(this.Settings["StorageDirectory"]))
+            {
+                Directory.Delete(this.Settings["StorageDirectory"], true);
+            }
+            else if (!settingsStorage)
+            {
+                this.Settings["StorageDirectory"] = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            }
+
             this.Configuration = new ConfigurationHelper(this.Settings);
             this.Installations = new InstallationHelper(this.Configuration);
             this.Licenses = new LicenseHelper(this.Configuration, this.Installations, new ClientMachineIdHelper(), new XmlRsaManager(this.Configuration.VendorPublicKey));
@@ -84,29 +95,39 @@ namespace Tests
 
         /// <summary>
         /// Runs the action while the real dialogs that it opens are answered in turn, each by
-        /// filling the dialog's text box, if any, and pressing the button
+        /// filling the dialog's text box, if any, and pressing the button or closing the dialog;
+        /// a dialog beyond the answers is closed and fails the test. Gives the dialogs' messages.
         /// </summary>
-        internal static void WithDialogs(Action action, params (string Text, string Button)[] answers)
+        internal static List<string> WithDialogs(Action action, params (string Text, string Button)[] answers)
         {
             Queue<(string Text, string Button)> queue = new Queue<(string Text, string Button)>(answers);
+            List<string> messages = new List<string>();
             Form answered = null;
             Timer timer = new Timer { Interval = 200 };
             timer.Tick += (sender, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal && form.Visible);
-                if (dialog == null || dialog == answered || queue.Count == 0)
+                if (dialog == null || dialog == answered)
                 {
                     return;
                 }
 
                 answered = dialog;
-                var answer = queue.Dequeue();
+                messages.Add(Descendants(dialog).OfType<Label>().First().Text);
+                (string Text, string Button) answer = queue.Count > 0 ? queue.Dequeue() : (null, "close");
                 foreach (TextBox textBox in Descendants(dialog).OfType<TextBox>())
                 {
                     textBox.Text = answer.Text;
                 }
 
-                Descendants(dialog).OfType<Button>().First(button => button.Text == answer.Button).PerformClick();
+                if (answer.Button == "close")
+                {
+                    dialog.Close();
+                }
+                else
+                {
+                    Descendants(dialog).OfType<Button>().First(button => button.Text == answer.Button).PerformClick();
+                }
             };
             timer.Start();
             try
@@ -119,6 +140,8 @@ namespace Tests
             }
 
             Assert.Empty(queue);
+            Assert.Equal(answers.Length, messages.Count);
+            return messages;
         }
 
         internal static List<string> CaptureTrace(Action action)
