@@ -1,6 +1,7 @@
 namespace Pridelio.ActivationTool.Core
 {
     using System;
+    using System.Collections.Generic;
     using System.Configuration;
     using System.Windows.Forms;
 
@@ -82,7 +83,7 @@ namespace Pridelio.ActivationTool.Core
         {
             if (this.IsOffline(offline))
             {
-                this.RunOffline(swIds, LicenseProcessType.Activation, new AskTokenProcess(Resources.AskTokenMessageText, new ActivationRequestProcess()), new ActivationLicenseProcess(null));
+                this.RunOffline(swIds, LicenseProcessType.Activation, null, new AskTokenProcess(Resources.AskTokenMessageText, new ActivationRequestProcess()), new ActivationLicenseProcess(null));
             }
             else
             {
@@ -99,7 +100,7 @@ namespace Pridelio.ActivationTool.Core
         {
             if (this.IsOffline(offline))
             {
-                this.RunOffline(swIds, LicenseProcessType.Reactivation, new AskTokenProcess(Resources.AskTokenMessageText, new ReactivationRequestProcess()), new ReactivationLicenseProcess(null));
+                this.RunOffline(swIds, LicenseProcessType.Reactivation, null, new AskTokenProcess(Resources.AskTokenMessageText, new ReactivationRequestProcess()), new ReactivationLicenseProcess(null));
             }
             else
             {
@@ -116,7 +117,7 @@ namespace Pridelio.ActivationTool.Core
         {
             if (this.IsOffline(offline))
             {
-                this.RunOffline(swIds, LicenseProcessType.Cancellation, new AskInstallationIdProcess(Resources.AskInstallationIdMessageText, new CancellationRequestProcess()));
+                this.RunOffline(swIds, LicenseProcessType.Cancellation, null, new AskInstallationIdProcess(Resources.AskInstallationIdMessageText, new CancellationRequestProcess()));
             }
             else
             {
@@ -133,7 +134,7 @@ namespace Pridelio.ActivationTool.Core
         {
             if (this.IsOffline(offline))
             {
-                this.RunOffline(swIds, LicenseProcessType.Uninstall, new UninstallRequestProcess());
+                this.RunOffline(swIds, LicenseProcessType.Uninstall, this.installationHelper.GetAllIds(this.installationHelper.GetAll()), new UninstallRequestProcess());
             }
             else
             {
@@ -184,8 +185,9 @@ namespace Pridelio.ActivationTool.Core
         /// </summary>
         /// <param name="swIds">SWIDs</param>
         /// <param name="processType">Process type</param>
+        /// <param name="allInstallations">Ids of all installations, for the flows that need them</param>
         /// <param name="flows">Flows</param>
-        private void RunOffline(string[] swIds, LicenseProcessType processType, params IOfflineProcess[] flows)
+        private void RunOffline(string[] swIds, LicenseProcessType processType, List<int> allInstallations, params IOfflineProcess[] flows)
         {
             OfflineFlowData offlineFlowData = new OfflineFlowData
             {
@@ -199,7 +201,7 @@ namespace Pridelio.ActivationTool.Core
                 ProcessHelper = this.processesHelper,
                 SWIDs = swIds,
                 ProcessType = processType,
-                AllInstallations = this.installationHelper.GetAllIds(this.installationHelper.GetAll())
+                AllInstallations = allInstallations
             };
 
             foreach (IOfflineProcess flow in flows)
