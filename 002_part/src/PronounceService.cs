@@ -9,7 +9,7 @@ using Pronounce;
 /// This is a partial class implementation of the Pronounce Service.
 /// </summary>
 [ServiceBehavior(UseSynchronizationContext=true)]
-sealed partial class PronounceService : IPronounceSvc
+sealed partial class PronounceService : IPronounceSvc, IDisposable
 {
     public PronounceService() : base()
     {
@@ -20,6 +20,15 @@ sealed partial class PronounceService : IPronounceSvc
     ~PronounceService()
     {
         System.Diagnostics.Trace.WriteLine("Destructor service");
+        clientServiceDelegates.Remove(this);
+    }
+
+    /// <summary>
+    /// WCF disposes the instance when its session ends; the list holds the instance, so the
+    /// finalizer alone never runs.
+    /// </summary>
+    public void Dispose()
+    {
         clientServiceDelegates.Remove(this);
     }
 

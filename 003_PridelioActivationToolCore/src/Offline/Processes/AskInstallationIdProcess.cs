@@ -54,12 +54,13 @@ namespace Pridelio.ActivationTool.Core.Offline.Processes
 
         protected void ShowMessage(Form owner, string message)
         {
-            var dlg = new CustomMessageBox(message)
+            using (var dlg = new CustomMessageBox(message)
             {
                 StartPosition = FormStartPosition.CenterParent
-            };
-
-            dlg.ShowDialog(owner);
+            })
+            {
+                dlg.ShowDialog(owner);
+            }
         }
     }
 }
