@@ -38,7 +38,7 @@ namespace Pridelio.ActivationTool.Core.Offline.Base
                     Resources.SaveRequestMessageText,
                     fileName =>
                         {
-                            if (SaveRequest(input.XmlRsaManager, fileName as String, requestFileData))
+                            if (SaveRequest(input.XmlRsaManager, fileName, requestFileData))
                             {
                                 FinishFlow(input, false);
                             }

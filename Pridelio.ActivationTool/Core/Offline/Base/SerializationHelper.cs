@@ -17,13 +17,11 @@ namespace Pridelio.ActivationTool.Core.Offline.Base
         public static Stream SerializeToStream<T>(T input)
         {
             XmlSerializer xsr = new XmlSerializer(typeof(T));
-            using (MemoryStream ttm = new MemoryStream())
+            using (MemoryStream buffer = new MemoryStream())
             {
-                xsr.Serialize(ttm, input);
+                xsr.Serialize(buffer, input);
 
-                MemoryStream ms = new MemoryStream(ttm.ToArray());
-
-                return ms;
+                return new MemoryStream(buffer.ToArray());
             }
         }
 
