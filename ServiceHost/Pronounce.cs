@@ -40,7 +40,7 @@ namespace Pronounce
         /// <summary>
         /// The command's own name, as the activation program takes it.
         /// </summary>
-        public static string hv(Command command)
+        public static string GetText(Command command)
         {
             return command.ToString();
         }

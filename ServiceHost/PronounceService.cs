@@ -76,7 +76,7 @@ sealed partial class PronounceService : IPronounceSvc, IDisposable
         // empty list reruns the local licence command.
         if (clientCallbacks.Count == 0)
         {
-            ManageExternalProgramsAlwaysReturning0(CommandTextMapper.hv(Command.locallicense));
+            ManageExternalProgramsAlwaysReturning0(CommandTextMapper.GetText(Command.locallicense));
         }
     }
 
@@ -124,7 +124,7 @@ sealed partial class PronounceService : IPronounceSvc, IDisposable
                     if (o.beforeEventNotify != null)
                         o.beforeEventNotify();
                 }
-                (cb).OnEvent(resource);
+                cb.OnEvent(resource);
             }
             catch (System.Exception ex)
             {

@@ -21,11 +21,11 @@ namespace Pridelio.ActivationTool.Core.Offline.Processes
         /// </summary>
         public override void Execute(OfflineFlowData input)
         {
-            bool exit;
+            bool retry;
 
             do
             {
-                exit = false;
+                retry = false;
 
                 MessageDialog.ShowMessage(
                            input.UiOwner,
@@ -39,12 +39,12 @@ namespace Pridelio.ActivationTool.Core.Offline.Processes
                                }
                                else
                                {
-                                   exit = true;
+                                   retry = true;
                                }
                            },
                            p => Application.Exit(),
                            null);
-            } while (exit);
+            } while (retry);
         }
 
         protected virtual ValidationResult ProcessLicence(OfflineFlowData input, string filePath)
